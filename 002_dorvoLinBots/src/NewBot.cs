@@ -46,7 +46,7 @@ namespace dorvoLin.Bots
       {
         Position position = Positions.Find(Positions[i].PositionId);
         if (position != null)
-          if (position.PositionType == PositionType.Buy)
+          if (position.PositionType == (int)PositionType.Buy)
             if (position.SymbolName == Symbol.SymbolName)
             {
               k++;
@@ -66,7 +66,7 @@ namespace dorvoLin.Bots
       {
         PendingOrder pendingOrder = PendingOrders.Find(PendingOrders[i].OrderId);
         if (pendingOrder != null)
-          if (pendingOrder.OrderType == OrderType.Limit)
+          if (pendingOrder.OrderType == (int)OrderType.BuyLimit)
             if (pendingOrder.SymbolName == Symbol.SymbolName)
             {
               k++;
@@ -82,7 +82,7 @@ namespace dorvoLin.Bots
       {
         Position position = Positions.Find(Positions[i].PositionId);
         if (position != null)
-          if (position.PositionType == PositionType.Sell)
+          if (position.PositionType == (int)PositionType.Sell)
             if (position.SymbolName == Symbol.SymbolName)
             {
               k++;
@@ -101,7 +101,7 @@ namespace dorvoLin.Bots
       {
         PendingOrder pendingOrder = PendingOrders.Find(PendingOrders[i].OrderId);
         if (pendingOrder != null)
-          if (pendingOrder.OrderType == OrderType.Stop)
+          if (pendingOrder.OrderType == (int)OrderType.SellStop)
             if (pendingOrder.SymbolName == Symbol.SymbolName)
             {
               k++;
@@ -133,7 +133,7 @@ namespace dorvoLin.Bots
       {
         Position position = Positions.Find(Positions[i].PositionId);
         if (position != null)
-          if (position.PositionType == PositionType.Buy || position.PositionType == PositionType.Sell)
+          if (position.PositionType == (int)PositionType.Buy || position.PositionType == (int)PositionType.Sell)
           {
             positionCount = positionCount + 1;
           }
@@ -148,7 +148,7 @@ namespace dorvoLin.Bots
       {
         PendingOrder pendingOrder = PendingOrders.Find(PendingOrders[i].OrderId);
         if (pendingOrder != null)
-          if (pendingOrder.OrderType == OrderType.Limit || pendingOrder.OrderType == OrderType.Stop)
+          if (pendingOrder.OrderType == (int)OrderType.BuyLimit || pendingOrder.OrderType == (int)OrderType.SellStop)
           { 
             k++;
           }
@@ -213,7 +213,7 @@ namespace dorvoLin.Bots
           {
             Position position = Positions.Find(Positions[i].PositionId);
             if (position != null)
-              if (position.PositionType == PositionType.Buy)
+              if (position.PositionType == (int)PositionType.Buy)
                 if (position.SymbolName == Symbol.SymbolName)
                 {
                   result = Positions.Close(position.PositionId, position.Volume, false);
@@ -251,7 +251,7 @@ namespace dorvoLin.Bots
           {
             Position position = Positions.Find(Positions[i].PositionId);
             if (position != null)
-              if (position.PositionType == PositionType.Sell)
+              if (position.PositionType == (int)PositionType.Sell)
                 if (position.SymbolName == Symbol.SymbolName)
                 {
                   result = Positions.Close(position.PositionId, position.Volume, false);
@@ -336,7 +336,7 @@ namespace dorvoLin.Bots
           {
             PendingOrder pendingOrder = PendingOrders.Find(PendingOrders[i].OrderId);
             if (pendingOrder != null)
-              if (pendingOrder.OrderType == OrderType.Limit)
+              if (pendingOrder.OrderType == (int)OrderType.BuyLimit)
                 if (pendingOrder.SymbolName == Symbol.SymbolName)
                 {
                   result = PendingOrders.Delete(pendingOrder.OrderId, false);
@@ -379,7 +379,7 @@ namespace dorvoLin.Bots
           {
             PendingOrder pendingOrder = PendingOrders.Find(PendingOrders[i].OrderId);
             if (pendingOrder != null)
-              if (pendingOrder.OrderType == OrderType.Stop)
+              if (pendingOrder.OrderType == (int)OrderType.SellStop)
                 if (pendingOrder.SymbolName == Symbol.SymbolName)
                 {
                   result = PendingOrders.Delete(pendingOrder.OrderId, false);
@@ -429,7 +429,7 @@ namespace dorvoLin.Bots
           ask = ask + _step * minLotSize;
           // Buy limits are placed above the ask and sell stops below the bid, so the grid adds to
           // each side as price moves against the opposite one.
-          result = PendingOrders.Open(Symbol.SymbolName, OrderType.Limit, Lot, ask, 0, 0, "TestSetkaBuyLimit", out pendingOrderId, false, false);
+          result = PendingOrders.Open(Symbol.SymbolName, OrderType.BuyLimit, Lot, ask, 0, 0, "TestSetkaBuyLimit", out pendingOrderId, false, false);
           if (result == 0)
           {
             log = DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss:fff") + " Pending order BuyLimit, OrderId = " + pendingOrderId.ToString() + Environment.NewLine;
@@ -445,7 +445,7 @@ namespace dorvoLin.Bots
         if (ord == 101)
         {
           bid = bid - _step * minLotSize;
-          result = PendingOrders.Open(Symbol.SymbolName, OrderType.Stop, Lot, bid, 0, 0, "TestSetkaSellLimit", out pendingOrderId, false, false);
+          result = PendingOrders.Open(Symbol.SymbolName, OrderType.SellStop, Lot, bid, 0, 0, "TestSetkaSellLimit", out pendingOrderId, false, false);
           if (result == 0)
           {
             log = DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss:fff") + " Pending order SellLimit, OrderId = " + pendingOrderId.ToString() + Environment.NewLine;
@@ -485,13 +485,13 @@ namespace dorvoLin.Bots
             openPrice = position.OpenPrice;
             volume = position.Volume;
 
-            if (position.PositionType == PositionType.Buy)
+            if (position.PositionType == (int)PositionType.Buy)
             {
               buyPosCount++;
               profitBuySumm += openPrice * volume;
               buyTotalVolume += volume;
             }
-            if (position.PositionType == PositionType.Sell)
+            if (position.PositionType == (int)PositionType.Sell)
             {
               sellPosCount++;
               profitSellSumm += openPrice * volume;

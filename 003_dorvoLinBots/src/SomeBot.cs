@@ -240,7 +240,7 @@ namespace dorvoLin.Bots
 		public void GetBars()
 		{
 			string str = "";
-			TBar[] barBars = null;
+			Bar[] barBars = null;
 			// Only the last ten M1 bars are requested. When the select fails, the bar list is
 			// skipped but the index-2 lookups below still run.
 			int iRetCode = Bars.Select(Symbol.SymbolName, TimeFrame.M1, 10, out barBars);
