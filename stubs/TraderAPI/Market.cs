@@ -122,11 +122,24 @@ namespace TraderAPI
         internal void FillAccount(ref TAccount account)
         {
             account = Account;
-            account.Profit = OpenPositions.Sum(p => Valued(p).Profit);
-            account.Margin = OpenPositions.Sum(p => Valued(p).Margin);
+            List<TPosition> valued = OpenPositions.Select(Valued).ToList();
+            account.Profit = valued.Sum(p => p.Profit);
+            account.Margin = valued.Sum(p => p.Margin);
             account.Equity = account.Balance + account.Profit;
             account.FreeEquity = account.Equity - account.Margin;
             account.SumDeals = DealHistory.Sum(d => d.Volume);
+        }
+
+        /// <summary>
+        /// Records a market open (with no close price or date) or close of the position as an
+        /// executed order.
+        /// </summary>
+        internal void RecordOrder(TPosition position, double volume, double closePrice, DateTime closeDate)
+        {
+            History.Add(new TExecutedOrder {
+                OrderId = History.Count + 1, SymbolName = position.SymbolName, OrderType = position.PositionType,
+                Volume = volume, OpenPrice = position.OpenPrice, OpenDate = position.OpenDate, ClosePrice = closePrice,
+                CloseDate = closeDate, TakeProfit = position.TakeProfit, StopLoss = position.StopLoss });
         }
 
         /// <summary>
@@ -261,10 +274,7 @@ namespace TraderAPI
                 TakeProfit = operation.TakeProfitByPips != 0 ? Math.Round(price + operation.TakeProfitByPips * side, symbol.Digits) : operation.TakeProfit,
                 StopLoss = operation.StopLossByPips != 0 ? Math.Round(price - operation.StopLossByPips * side, symbol.Digits) : operation.StopLoss };
             m.OpenPositions.Add(position);
-            m.History.Add(new TExecutedOrder {
-                OrderId = m.History.Count + 1, SymbolName = position.SymbolName, OrderType = position.PositionType,
-                Volume = position.Volume, OpenPrice = price, OpenDate = position.OpenDate,
-                TakeProfit = position.TakeProfit, StopLoss = position.StopLoss });
+            m.RecordOrder(position, position.Volume, 0, default(DateTime));
             positionId = position.PositionId;
             return 0;
         }
@@ -305,10 +315,7 @@ namespace TraderAPI
                 OperationType = position.PositionType == Market.Buy ? "Buy" : "Sell", Volume = closed,
                 OpenPrice = position.OpenPrice, OpenDate = position.OpenDate, ClosePrice = closePrice, CloseDate = symbol.Quote.Time,
                 TakeProfit = position.TakeProfit, StopLoss = position.StopLoss, Profit = profit, Balance = m.Account.Balance });
-            m.History.Add(new TExecutedOrder {
-                OrderId = m.History.Count + 1, SymbolName = position.SymbolName, OrderType = position.PositionType,
-                Volume = closed, OpenPrice = position.OpenPrice, OpenDate = position.OpenDate, ClosePrice = closePrice,
-                CloseDate = symbol.Quote.Time, TakeProfit = position.TakeProfit, StopLoss = position.StopLoss });
+            m.RecordOrder(position, closed, closePrice, symbol.Quote.Time);
             position.Volume -= closed;
             if (all)
                 m.OpenPositions.RemoveAt(i);
