@@ -13,7 +13,7 @@ namespace dorvoLin.Bots {
             newbalance = Account.Balance;
             if(newbalance != oldbalance){
                 var message = "Account Number: " +  Account.AccountId.ToString() + "\nBalance: " + Account.Balance.ToString();
-                string urlString = $"https://api.telegram.org/bot{TOKEN}/sendMessage?chat_id={CHAT_ID}&parse_mode=Markdown&text={message}";
+                string urlString = $"https://api.telegram.org/bot{TOKEN}/sendMessage?chat_id={CHAT_ID}&parse_mode=Markdown&text={System.Uri.EscapeDataString(message)}";
                 using (var client=new System.Net.WebClient())
                 {
                     // Adds TLS 1.2 to the process-wide protocol set so the HTTPS request can

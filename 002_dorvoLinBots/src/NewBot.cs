@@ -56,8 +56,8 @@ namespace dorvoLin.Bots
     }
     
     /// <summary>
-    /// Despite the name, this counts every limit order on the current symbol. Only the buy grid
-    /// places limit orders.
+    /// Despite the name, this counts buy stop orders on the current symbol, which is what the buy
+    /// grid places.
     /// </summary>
     private int GetBuyLimit()
     {
@@ -66,7 +66,7 @@ namespace dorvoLin.Bots
       {
         PendingOrder pendingOrder = PendingOrders.Find(PendingOrders[i].OrderId);
         if (pendingOrder != null)
-          if (pendingOrder.OrderType == (int)OrderType.BuyLimit)
+          if (pendingOrder.OrderType == (int)OrderType.BuyStop)
             if (pendingOrder.SymbolName == Symbol.SymbolName)
             {
               k++;
@@ -148,7 +148,7 @@ namespace dorvoLin.Bots
       {
         PendingOrder pendingOrder = PendingOrders.Find(PendingOrders[i].OrderId);
         if (pendingOrder != null)
-          if (pendingOrder.OrderType == (int)OrderType.BuyLimit || pendingOrder.OrderType == (int)OrderType.SellStop)
+          if (pendingOrder.OrderType == (int)OrderType.BuyStop || pendingOrder.OrderType == (int)OrderType.SellStop)
           { 
             k++;
           }
@@ -319,7 +319,7 @@ namespace dorvoLin.Bots
     }
     
     /// <summary>
-    /// Deletes only limit orders on the current symbol, which make up the buy grid.
+    /// Deletes only buy stop orders on the current symbol, which make up the buy grid.
     /// </summary>
     private void DelBuyLimitOrders()
     {
@@ -336,7 +336,7 @@ namespace dorvoLin.Bots
           {
             PendingOrder pendingOrder = PendingOrders.Find(PendingOrders[i].OrderId);
             if (pendingOrder != null)
-              if (pendingOrder.OrderType == (int)OrderType.BuyLimit)
+              if (pendingOrder.OrderType == (int)OrderType.BuyStop)
                 if (pendingOrder.SymbolName == Symbol.SymbolName)
                 {
                   result = PendingOrders.Delete(pendingOrder.OrderId, false);
@@ -427,9 +427,9 @@ namespace dorvoLin.Bots
         if (ord == 100)
         {
           ask = ask + _step * minLotSize;
-          // Buy limits are placed above the ask and sell stops below the bid, so the grid adds to
+          // Buy stops are placed above the ask and sell stops below the bid, so the grid adds to
           // each side as price moves against the opposite one.
-          result = PendingOrders.Open(Symbol.SymbolName, OrderType.BuyLimit, Lot, ask, 0, 0, "TestSetkaBuyLimit", out pendingOrderId, false, false);
+          result = PendingOrders.Open(Symbol.SymbolName, OrderType.BuyStop, Lot, ask, 0, 0, "TestSetkaBuyLimit", out pendingOrderId, false, false);
           if (result == 0)
           {
             log = DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss:fff") + " Pending order BuyLimit, OrderId = " + pendingOrderId.ToString() + Environment.NewLine;

@@ -138,14 +138,14 @@ namespace dorvoLin.Bots
 		{
 			int orderId;
 			string str = "OpenPendingOrder: " + DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss:fff");
-			// The order price is Ask + 4000 points, and TP and SL are a further 4000 points either
-			// side of it. With Digits = 5 and Ask 1.10000 this gives open 1.14000, TP 1.18000 and
-			// SL 1.10000.
-			double dPointOpenPrice = Math.Round(Symbol.Quote.Ask + 4000.0 / Math.Pow(10.0, Symbol.Digits), Symbol.Digits);
+			// The order price is Ask - 4000 points, and TP and SL are a further 4000 points either
+			// side of it. With Digits = 5 and Ask 1.10000 this gives open 1.06000, TP 1.10000 and
+			// SL 1.02000.
+			double dPointOpenPrice = Math.Round(Symbol.Quote.Ask - 4000.0 / Math.Pow(10.0, Symbol.Digits), Symbol.Digits);
 			double dPointTakeProfit = Math.Round(dPointOpenPrice + 4000.0 / Math.Pow(10.0, Symbol.Digits), Symbol.Digits);
 			double dPointStopLoss = Math.Round(dPointOpenPrice - 4000.0 / Math.Pow(10.0, Symbol.Digits), Symbol.Digits);
-			// A BuyLimit is placed above the current Ask here. Whether the server accepts it shows
-			// up only in iRetCode, which is logged.
+			// A BuyLimit waits below the current Ask, so it is placed there. Whether the server
+			// accepts it shows up only in iRetCode, which is logged.
 			int iRetCode = PendingOrders.Open(Symbol.SymbolName, OrderType.BuyLimit, 0.5, dPointOpenPrice, dPointTakeProfit, dPointStopLoss, "TestOrderLabel", out orderId, false, false);
 			if (iRetCode == 0)
 			{
@@ -442,7 +442,8 @@ namespace dorvoLin.Bots
 			// The symbol is fixed to EURUSD here, not taken from the bot's Symbol. The variable
 			// named volume holds the current Bid price and is passed as the price argument to
 			// Check.
-			double volume = Symbols.Find(symbolName).Quote.Bid;
+			// Without that symbol on the server the price is 0, and Check's failure goes unlogged.
+			double volume = Symbols.Find(symbolName)?.Quote.Bid ?? 0;
 			int result = Positions.Check(symbolName, PositionType.Buy, lot, volume, out var margin, out var profit);
 			// Only a successful check is logged; a non-zero result is dropped without any output.
 			if (result == 0)

@@ -253,11 +253,11 @@ namespace dorvoLin.Bots
 				TDeal deal = new TDeal();
 				Deal result = null;
 
-				this.APIDeals.GetItem(itemIndex, ref deal);
+				ErrorType error = this.APIDeals.GetItem(itemIndex, ref deal);
 
-				// A negative DealId marks no deal at that index, and the indexer then returns null
-				// instead of throwing.
-				if (deal.DealId > -1) {
+				// A failed lookup or a negative DealId marks no deal at that index, and the indexer
+				// then returns null instead of throwing.
+				if (error == ErrorType.Success && deal.DealId > -1) {
 					result = new Deal(deal);
 				}
 
@@ -297,10 +297,10 @@ namespace dorvoLin.Bots
 			TDeal deal = new TDeal();
 			Deal result = null;
 
-			this.APIDeals.GetById(id, ref deal);
+			ErrorType error = this.APIDeals.GetById(id, ref deal);
 
 			// As with the indexer, an id with no matching deal gives null.
-			if (deal.DealId > -1) {
+			if (error == ErrorType.Success && deal.DealId > -1) {
 				result = new Deal(deal);
 			}
 

@@ -183,11 +183,11 @@ namespace dorvoLin.Bots
 				TExecutedOrder executedOrder = new TExecutedOrder();
 				ExecutedOrder result = null;
 
-				this.APIExecutedOrders.GetItem(itemIndex, ref executedOrder);
+				ErrorType error = this.APIExecutedOrders.GetItem(itemIndex, ref executedOrder);
 
-				// A negative OrderId marks no order at that index, and the indexer then returns
-				// null instead of throwing.
-				if (executedOrder.OrderId > -1) {
+				// A failed lookup or a negative OrderId marks no order at that index, and the indexer
+				// then returns null instead of throwing.
+				if (error == ErrorType.Success && executedOrder.OrderId > -1) {
 					result = new ExecutedOrder(executedOrder);
 				}
 
@@ -227,10 +227,10 @@ namespace dorvoLin.Bots
 			TExecutedOrder executedOrder = new TExecutedOrder();
 			ExecutedOrder result = null;
 
-			this.APIExecutedOrders.GetById(id, ref executedOrder);
+			ErrorType error = this.APIExecutedOrders.GetById(id, ref executedOrder);
 
 			// As with the indexer, an id with no matching executed order gives null.
-			if (executedOrder.OrderId > -1) {
+			if (error == ErrorType.Success && executedOrder.OrderId > -1) {
 				result = new ExecutedOrder(executedOrder);
 			}
 

@@ -162,11 +162,11 @@ namespace dorvoLin.Bots
 				TPendingOrder pendingOrder = new TPendingOrder();
 				PendingOrder result = null;
 
-				this.APIPendingOrders.GetItem(itemIndex, ref pendingOrder);
+				ErrorType error = this.APIPendingOrders.GetItem(itemIndex, ref pendingOrder);
 
-				// A negative OrderId marks no order at that index, and the indexer then returns
-				// null.
-				if (pendingOrder.OrderId > -1) {
+				// A failed lookup or a negative OrderId marks no order at that index, and the indexer
+				// then returns null.
+				if (error == ErrorType.Success && pendingOrder.OrderId > -1) {
 					result = new PendingOrder(pendingOrder);
 				}
 
@@ -192,10 +192,10 @@ namespace dorvoLin.Bots
 			TPendingOrder pendingOrder = new TPendingOrder();
 			PendingOrder result = null;
 
-			this.APIPendingOrders.GetById(id, ref pendingOrder);
+			ErrorType error = this.APIPendingOrders.GetById(id, ref pendingOrder);
 
 			// An id with no matching pending order gives null.
-			if (pendingOrder.OrderId > -1) {
+			if (error == ErrorType.Success && pendingOrder.OrderId > -1) {
 				result = new PendingOrder(pendingOrder);
 			}
 

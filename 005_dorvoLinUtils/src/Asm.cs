@@ -69,9 +69,9 @@ namespace dorvoLin.Utils
             {
                 try
                 {
-                    var att = mFieldsInfo[i].GetCustomAttributes(false);
-                    // Only the first attribute is read and cast; any other attribute there makes
-                    // the cast null and drops to the catch.
+                    var att = mFieldsInfo[i].GetCustomAttributes(typeof(ParameterAttribute), false);
+                    // Only Parameter attributes are read, so another attribute on the field leaves
+                    // its value intact.
                     if (att.Count() > 0)
                     {
                         mField[i].FullName = (att[0] as ParameterAttribute).FullName;

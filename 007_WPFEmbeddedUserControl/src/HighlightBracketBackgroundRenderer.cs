@@ -127,11 +127,11 @@ namespace WPFEmbeddedUserControl
 				string str = _editor.Document.GetText(l);
 				int nStart = str.Length - 1;
 				// Column is 1-based, so the caret bracket is at index Column - 1 and the scan
-				// starts just left of it.
+				// starts just left of it; at column 1 nothing is left of it on its line.
 				if (numberLine == Line)
 					nStart = Column - 2;
 				if (nStart < 0)
-					nStart = 0;
+					continue;
 				if (str.Length == 0)
 					continue;
 				// A one-character line holding only the starting bracket at column 1 is skipped,

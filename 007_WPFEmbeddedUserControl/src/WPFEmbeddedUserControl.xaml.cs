@@ -179,7 +179,7 @@ namespace WPFEmbeddedUserControl
 		}
 		public void ShowAsReplace()
 		{
-			mFindReplaceDialog.ReplacementText = avaloneditor.SelectedText;
+			mFindReplaceDialog.TextToFind = avaloneditor.SelectedText;
 			mFindReplaceDialog.ShowAsReplace();
 		}
 		public void FindNext()
@@ -231,8 +231,9 @@ namespace WPFEmbeddedUserControl
 			List<string> mListLine = new List<string>(avaloneditor.SelectedText.Split('\n'));
 			for (int i = 0; i < mListLine.Count; i++)
 			{
-				// Removes every "//" in the piece, not only a leading one.
-				mListLine[i] = mListLine[i].Replace("//", "");
+				// Removes only the leading "//" of the piece, after any indentation.
+				if (mListLine[i].TrimStart().StartsWith("//"))
+					mListLine[i] = mListLine[i].Remove(mListLine[i].IndexOf("//"), 2);
 			}
 			avaloneditor.Document.Remove(avaloneditor.SelectionStart, avaloneditor.SelectionLength);
 			avaloneditor.Document.Insert(avaloneditor.SelectionStart, String.Join("\n", mListLine));

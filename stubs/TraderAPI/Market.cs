@@ -12,7 +12,7 @@ namespace TraderAPI
 
     public class Market
     {
-        public const int Buy = 105, Sell = 104;
+        public const int Buy = 105, Sell = 104, BuyLimit = 100, SellStop = 103;
 
         /// <summary>
         /// The account's own values; GetAccount adds profit, equity, margin and the deals' volume.
@@ -367,6 +367,13 @@ namespace TraderAPI
         {
             int s = m.IndexOf(operation.SymbolName);
             if (s < 0)
+                return Failure;
+            // Buys wait on the ask and sells on the bid: a limit order for a better price than that,
+            // a stop order for a worse one. An order on the wrong side is refused.
+            TQuote quote = m.SymbolList[s].Quote;
+            double price = operation.OrderType % 2 == 0 ? quote.Ask : quote.Bid;
+            bool below = operation.OrderType == Market.BuyLimit || operation.OrderType == Market.SellStop;
+            if (below ? operation.Price >= price : operation.Price <= price)
                 return Failure;
             if (isJustCheck)
                 return 0;

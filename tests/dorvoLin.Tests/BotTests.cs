@@ -18,6 +18,24 @@ namespace dorvoLin.Tests
         public bool Flag;
     }
 
+    /// <summary>
+    /// An API that refuses every lookup and writes nothing back.
+    /// </summary>
+    class RefusingApi : IPendingOrders, IExecutedOrders, IDeals
+    {
+        public int Count { get { return 1; } }
+        public ErrorType GetItem(int index, ref TPendingOrder order) { return ErrorType.Failure; }
+        public ErrorType GetById(int id, ref TPendingOrder order) { return ErrorType.Failure; }
+        public ErrorType GetItem(int index, ref TExecutedOrder order) { return ErrorType.Failure; }
+        public ErrorType GetById(int id, ref TExecutedOrder order) { return ErrorType.Failure; }
+        public ErrorType GetItem(int index, ref TDeal deal) { return ErrorType.Failure; }
+        public ErrorType GetById(int id, ref TDeal deal) { return ErrorType.Failure; }
+        public int Open(ref TOpenPendingOrderOperation operation, ref int orderId, bool isJustCheck, bool isAsync) { return 1; }
+        public int Modify(ref TModifyPendingOrderOperation operation, bool isJustCheck, bool isAsync) { return 1; }
+        public int Delete(int orderId, bool isAsync) { return 1; }
+        public int Select(bool isAsync, int timeout) { return 1; }
+    }
+
     public class BotTests
     {
         static readonly DateTime Now = new DateTime(2026, 1, 5, 10, 0, 0);
@@ -116,10 +134,10 @@ namespace dorvoLin.Tests
         {
             market.PushTick(Now, "EURUSD", 1.1, 1.1002);
             ProbeBot bot = Start();
-            Assert.Equal(0, bot.PendingOrders.Open("EURUSD", OrderType.BuyLimit, 0.5, 1.14, 1.18, 1.1, "ord", out int id));
+            Assert.Equal(0, bot.PendingOrders.Open("EURUSD", OrderType.BuyStop, 0.5, 1.14, 1.18, 1.1, "ord", out int id));
             Assert.Equal(id, bot.PendingOrders[0].OrderId);
             PendingOrder order = bot.PendingOrders.Find(id);
-            Assert.Equal((int)OrderType.BuyLimit, order.OrderType);
+            Assert.Equal((int)OrderType.BuyStop, order.OrderType);
             Assert.Equal("ord", order.Label);
             Assert.Equal(Now, order.OpenDate);
 
@@ -138,6 +156,18 @@ namespace dorvoLin.Tests
             Assert.Null(bot.PendingOrders.Find(id));
             Assert.Null(bot.PendingOrders[1]);
             Assert.NotEqual(0, bot.PendingOrders.Delete(id));
+        }
+
+        [Fact]
+        public void LookupsThatTheApiRefusesGiveNull()
+        {
+            RefusingApi api = new RefusingApi();
+            Assert.Null(new PendingOrders(api)[0]);
+            Assert.Null(new PendingOrders(api).Find(1));
+            Assert.Null(new ExecutedOrders(api)[0]);
+            Assert.Null(new ExecutedOrders(api).Find(1));
+            Assert.Null(new Deals(api)[0]);
+            Assert.Null(new Deals(api).Find(1));
         }
 
         [Fact]
