@@ -6,7 +6,7 @@ using Xunit;
 namespace dorvoLin.Tests
 {
     /// <summary>
-    /// A bot as a terminal starts it: 004's views over the in-memory market of stubs/TraderAPI.
+    /// A bot as a terminal starts it: dorvoLin.Bots' views over the in-memory market of stubs/TraderAPI.
     /// </summary>
     public class ProbeBot : Bot
     {

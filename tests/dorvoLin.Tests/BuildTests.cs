@@ -39,7 +39,7 @@ namespace dorvoLin.Tests
         [Fact]
         public void BotSourcesBuild()
         {
-            foreach (string source in new[] { "001_dorvoLinBots/src/NewBot.cs", "002_dorvoLinBots/src/NewBot.cs" })
+            foreach (string source in new[] { "bots/BalanceNotifier/NewBot.cs", "bots/GridBot/NewBot.cs" })
             {
                 string dll = Repo.Build(Repo.File(source), out string result);
                 Assert.EndsWith("Build succeeded", result);
@@ -61,7 +61,7 @@ namespace dorvoLin.Tests
         public void AsmReadsGridBot()
         {
             Asm asm = new Asm();
-            asm.Load(Repo.Build(Repo.File("002_dorvoLinBots/src/NewBot.cs"), out _));
+            asm.Load(Repo.Build(Repo.File("bots/GridBot/NewBot.cs"), out _));
             Assert.Equal("dorvoLin.Bots.NewBot", asm.GetInstanceName());
             Assert.Equal(new[] { "OnTick", "OnTimer", "OnStart", "OnStop" }, asm.GetMethodsNames().Split(new[] { Environment.NewLine }, StringSplitOptions.None));
             asm.GetFieldsInfo();

@@ -41,8 +41,8 @@ namespace dorvoLin.Tests
                 "2026-01-05 10:00:00.010,EURUSD,1.10030,1.10040",
                 "2026-01-05 10:00:00.020,EURUSD,1.10030,1.10040",
                 "2026-01-05 10:00:00.030,EURUSD,1.10031,1.10041" };
-            string[] output = RunTerminal(ticks, Repo.File("002_dorvoLinBots/src/NewBot.cs"),
-                Repo.File("001_dorvoLinBots/src/NewBot.cs"), "CHAT_ID=42", "TOKEN=test");
+            string[] output = RunTerminal(ticks, Repo.File("bots/GridBot/NewBot.cs"),
+                Repo.File("bots/BalanceNotifier/NewBot.cs"), "CHAT_ID=42", "TOKEN=test");
             // The grid bot's buy closes on the second tick with a profit of 2.
             Assert.Equal(new[] { "Telegram to chat 42: Account Number: 7 / Balance: 10002" },
                 output.Where(l => l.StartsWith("Telegram")).ToArray());
@@ -53,7 +53,7 @@ namespace dorvoLin.Tests
         {
             Market market = new Market();
             TradingTerminal terminal = new TradingTerminal(market);
-            Assert.True(terminal.AddBot(Repo.File("002_dorvoLinBots/src/NewBot.cs"), new[] { "orders=4" }, "EURUSD"));
+            Assert.True(terminal.AddBot(Repo.File("bots/GridBot/NewBot.cs"), new[] { "orders=4" }, "EURUSD"));
             Positions positions = new Positions(market.Positions);
             PendingOrders orders = new PendingOrders(market.PendingOrders);
 
