@@ -190,7 +190,7 @@ namespace dorvoLin.Bots
 		{
 			// The last argument picks the field: 0 time, 1 open, 2 high, 3 low, 4 close, 5 volume,
 			// as used by the methods of this class.
-			return this.APIBars.GetValueByType(symbolName, (int)timeFrame, shift, 1);
+			return this.APIBars.GetValueByType(symbolName, (int)timeFrame, shift, (int)ValueType.Open);
 		}
 
 		/// <summary>
@@ -202,7 +202,7 @@ namespace dorvoLin.Bots
 		/// <param name="shift">Shift.</param>
 		public double High(string symbolName, TimeFrame timeFrame, int shift)
 		{
-			return this.APIBars.GetValueByType(symbolName, (int)timeFrame, shift, 2);
+			return this.APIBars.GetValueByType(symbolName, (int)timeFrame, shift, (int)ValueType.High);
 		}
 
 		/// <summary>
@@ -214,7 +214,7 @@ namespace dorvoLin.Bots
 		/// <param name="shift">Shift.</param>
 		public double Low(string symbolName, TimeFrame timeFrame, int shift)
 		{
-			return this.APIBars.GetValueByType(symbolName, (int)timeFrame, shift, 3);
+			return this.APIBars.GetValueByType(symbolName, (int)timeFrame, shift, (int)ValueType.Low);
 		}
 
 		/// <summary>
@@ -226,7 +226,7 @@ namespace dorvoLin.Bots
 		/// <param name="shift">Shift.</param>
 		public double Close(string symbolName, TimeFrame timeFrame, int shift)
 		{
-			return this.APIBars.GetValueByType(symbolName, (int)timeFrame, shift, 4);
+			return this.APIBars.GetValueByType(symbolName, (int)timeFrame, shift, (int)ValueType.Close);
 		}
 
 		/// <summary>
@@ -240,7 +240,7 @@ namespace dorvoLin.Bots
 		{
 			// Convert.ToInt32 rounds half to even, so 2.5 becomes 2 and 3.5 becomes 4. It throws
 			// OverflowException outside the int range.
-			return Convert.ToInt32(this.APIBars.GetValueByType(symbolName, (int)timeFrame, shift, 5));
+			return Convert.ToInt32(this.APIBars.GetValueByType(symbolName, (int)timeFrame, shift, (int)ValueType.Volume));
 		}
 
 		/// <summary>
@@ -252,7 +252,7 @@ namespace dorvoLin.Bots
 		/// <param name="shift">Shift.</param>
 		public DateTime Time(string symbolName, TimeFrame timeFrame, int shift)
 		{
-			double oaDate = this.APIBars.GetValueByType(symbolName, (int)timeFrame, shift, 0);
+			double oaDate = this.APIBars.GetValueByType(symbolName, (int)timeFrame, shift, (int)ValueType.Time);
 
 			// The time comes back as an OLE Automation date: whole days from 30 December 1899 plus
 			// the fraction of a day, so 1.5 is 31 December 1899 at noon. FromOADate throws

@@ -289,7 +289,7 @@ namespace dorvoLin.Bots
 		}
 		
 		/// <summary>
-		/// Finde the specified id.
+		/// Finds the specified id.
 		/// </summary>
 		/// <param name="id">Identifier.</param>
 		public Deal Find(int id)

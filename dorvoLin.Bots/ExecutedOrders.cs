@@ -219,7 +219,7 @@ namespace dorvoLin.Bots
 		}
 		
 		/// <summary>
-		/// Finde the specified id.
+		/// Finds the specified id.
 		/// </summary>
 		/// <param name="id">Identifier.</param>
 		public ExecutedOrder Find(int id)

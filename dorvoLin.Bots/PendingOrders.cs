@@ -177,14 +177,14 @@ namespace dorvoLin.Bots
 		/// <summary>
 		/// Initializes a new instance of the <see cref="dorvoLin.Bots.PendingOrders"/> class.
 		/// </summary>
-		/// <param name="PendingOrders">Pending orders API.</param>
-		public PendingOrders(IPendingOrders PendingOrders)
+		/// <param name="pendingOrders">Pending orders API.</param>
+		public PendingOrders(IPendingOrders pendingOrders)
 		{
-			this.APIPendingOrders = PendingOrders;
+			this.APIPendingOrders = pendingOrders;
 		}
 
 		/// <summary>
-		/// Finde the specified id.
+		/// Finds the specified id.
 		/// </summary>
 		/// <param name="id">Identifier.</param>
 		public PendingOrder Find(int id)
@@ -235,10 +235,10 @@ namespace dorvoLin.Bots
 		}
 
 		/// <summary>
-		/// Open the specified symbolName, oprderType, volume, price, takeProfit, stopLoss, label, orderId, isJustCheck and isAsync.
+		/// Open the specified symbolName, orderType, volume, price, takeProfit, stopLoss, label, orderId, isJustCheck and isAsync.
 		/// </summary>
 		/// <param name="symbolName">Symbol name.</param>
-		/// <param name="oprderType">Type of oprder.</param>
+		/// <param name="orderType">Type of order.</param>
 		/// <param name="volume">Volume.</param>
 		/// <param name="price">Price.</param>
 		/// <param name="takeProfit">Take profit.</param>
@@ -247,7 +247,7 @@ namespace dorvoLin.Bots
 		/// <param name="orderId">Order identifier.</param>
 		/// <param name="isJustCheck">If set to <c>true</c> is just check.</param>
 		/// <param name="isAsync">If set to <c>true</c> is async.</param>
-		public int Open(string symbolName, OrderType oprderType, double volume, double price, double takeProfit,
+		public int Open(string symbolName, OrderType orderType, double volume, double price, double takeProfit,
 			double stopLoss, string label, out int orderId, bool isJustCheck = false, bool isAsync = false)
 		{
 			// An out parameter must be assigned before it can be read. The value stays -1 unless
@@ -258,7 +258,7 @@ namespace dorvoLin.Bots
 			// above.
 			TOpenPendingOrderOperation op = new TOpenPendingOrderOperation() {
 				SymbolName = symbolName,
-				OrderType = (int)oprderType,
+				OrderType = (int)orderType,
 				Volume = volume,
 				Price = price,
 				TakeProfit = takeProfit,

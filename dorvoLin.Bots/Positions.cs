@@ -261,16 +261,14 @@ namespace dorvoLin.Bots
         {
             get
             {
-                TraderAPI.TPosition api_result = new TraderAPI.TPosition();
-                if (m_APIPositions.GetItem(itemIndex, ref api_result) != TraderAPI.ErrorType.Success)
+                TraderAPI.TPosition position = new TraderAPI.TPosition();
+                if (m_APIPositions.GetItem(itemIndex, ref position) != TraderAPI.ErrorType.Success)
                     return null;
-                Position result = null;
                 // A position id of -1 or below is treated as an empty slot rather than a real
                 // position.
-                if (api_result.PositionId > -1)
+                if (position.PositionId > -1)
                 {
-                    result = new Position(api_result);
-                    return result;
+                    return new Position(position);
                 }
                 else return null;
             }
@@ -286,14 +284,12 @@ namespace dorvoLin.Bots
         /// </summary>
         public Position Find(int id)
         {
-            TraderAPI.TPosition ret = new TraderAPI.TPosition();
-            if (m_APIPositions.GetById(id, ref ret) != TraderAPI.ErrorType.Success)
+            TraderAPI.TPosition position = new TraderAPI.TPosition();
+            if (m_APIPositions.GetById(id, ref position) != TraderAPI.ErrorType.Success)
                 return null;
-            Position result = null;
-            if (ret.PositionId > -1)
+            if (position.PositionId > -1)
             {
-                result = new Position(ret);
-                return result;
+                return new Position(position);
             }
             else return null;
         }
@@ -302,25 +298,25 @@ namespace dorvoLin.Bots
         /// The id assigned by the API is written back into the caller's operation after the call,
         /// even when the result reports failure, so PositionId starts at -1 and may stay there.
         /// </summary>
-        public int Open(ref OpenPositionOperation position, bool isJustCheck = false, bool isAsync = false)
+        public int Open(ref OpenPositionOperation operation, bool isJustCheck = false, bool isAsync = false)
         {
             int id = -1;
             TraderAPI.TOpenPositionOperation api_position = new TraderAPI.TOpenPositionOperation()
             {
-                SymbolName = position.SymbolName,
-                PositionType = position.PositionType,
-                Volume = position.Volume,
-                TakeProfit = position.TakeProfit,
-                StopLoss = position.StopLoss,
-                TakeProfitByPips = position.TakeProfitByPips,
-                StopLossByPips = position.StopLossByPips,
-                LabelField = position.Label,
-                PositionId = position.PositionId
+                SymbolName = operation.SymbolName,
+                PositionType = operation.PositionType,
+                Volume = operation.Volume,
+                TakeProfit = operation.TakeProfit,
+                StopLoss = operation.StopLoss,
+                TakeProfitByPips = operation.TakeProfitByPips,
+                StopLossByPips = operation.StopLossByPips,
+                LabelField = operation.Label,
+                PositionId = operation.PositionId
             };
             // The API result code is returned unchanged; compare it with the API's error codes
             // rather than treating it as a position id.
             var result = m_APIPositions.Open(ref api_position, ref id, isJustCheck, isAsync);
-            position.PositionId = id;
+            operation.PositionId = id;
             return result;
         }
 
@@ -350,13 +346,13 @@ namespace dorvoLin.Bots
         /// Only the id, take profit and stop loss are passed on; the ref parameter is never written
         /// back.
         /// </summary>
-        public int Modify(ref ModifyPositionOperation position, bool isJustCheck = false, bool isAsync = false)
+        public int Modify(ref ModifyPositionOperation operation, bool isJustCheck = false, bool isAsync = false)
         {
             TraderAPI.TModifyPositionOperation api_position = new TraderAPI.TModifyPositionOperation()
             {
-                PositionId = position.PositionId,
-                TakeProfit = position.TakeProfit,
-                StopLoss = position.StopLoss
+                PositionId = operation.PositionId,
+                TakeProfit = operation.TakeProfit,
+                StopLoss = operation.StopLoss
             };
             return m_APIPositions.Modify(ref api_position, isJustCheck, isAsync);
         }

@@ -51,12 +51,11 @@ namespace dorvoLin.Bots
         {
             get
             {
-                TraderAPI.TSymbol api_result = new TraderAPI.TSymbol();
-                if (m_APISymbols.GetItem(itemIndex, ref api_result) != TraderAPI.ErrorType.Success
-                    || api_result.SymbolName == "")
+                TraderAPI.TSymbol symbol = new TraderAPI.TSymbol();
+                if (m_APISymbols.GetItem(itemIndex, ref symbol) != TraderAPI.ErrorType.Success
+                    || symbol.SymbolName == "")
                     return null;
-                Symbol result = new Symbol(api_result);
-                return result;
+                return new Symbol(symbol);
             }
         }
 
@@ -71,11 +70,10 @@ namespace dorvoLin.Bots
         /// </summary>
         public Symbol Find(string symbolName)
         {
-            TraderAPI.TSymbol ret = new TraderAPI.TSymbol();
-            if (m_APISymbols.GetByName(symbolName, ref ret) != TraderAPI.ErrorType.Success || ret.SymbolName == "")
+            TraderAPI.TSymbol symbol = new TraderAPI.TSymbol();
+            if (m_APISymbols.GetByName(symbolName, ref symbol) != TraderAPI.ErrorType.Success || symbol.SymbolName == "")
                 return null;
-            Symbol result = new Symbol(ret);
-            return result;
+            return new Symbol(symbol);
         }
     }
 }

@@ -30,12 +30,11 @@ namespace dorvoLin.Bots
         {
             get
             {
-                TraderAPI.TSymbolGroup api_result = new TraderAPI.TSymbolGroup();
-                if (m_APISymbolGroups.GetItem(itemIndex, ref api_result) != TraderAPI.ErrorType.Success
-                    || api_result.SymbolGroupId < 0)
+                TraderAPI.TSymbolGroup symbolGroup = new TraderAPI.TSymbolGroup();
+                if (m_APISymbolGroups.GetItem(itemIndex, ref symbolGroup) != TraderAPI.ErrorType.Success
+                    || symbolGroup.SymbolGroupId < 0)
                     return null;
-                SymbolGroup result = new SymbolGroup(api_result);
-                return result;
+                return new SymbolGroup(symbolGroup);
             }
         }
 
@@ -50,11 +49,10 @@ namespace dorvoLin.Bots
         /// </summary>
         public SymbolGroup Find(int id)
         {
-            TraderAPI.TSymbolGroup ret = new TraderAPI.TSymbolGroup();
-            if (m_APISymbolGroups.GetById(id, ref ret) != TraderAPI.ErrorType.Success || ret.SymbolGroupId < 0)
+            TraderAPI.TSymbolGroup symbolGroup = new TraderAPI.TSymbolGroup();
+            if (m_APISymbolGroups.GetById(id, ref symbolGroup) != TraderAPI.ErrorType.Success || symbolGroup.SymbolGroupId < 0)
                 return null;
-            SymbolGroup result = new SymbolGroup(ret);
-            return result;
+            return new SymbolGroup(symbolGroup);
         }
     }
 }
