@@ -39,10 +39,10 @@ namespace dorvoLin.Utils
         {
             // Needs GetInstanceName to have run after Load, since it reads the cached name.
             Type t = mBotAssembly.GetType(mInstanceName);
-            MethodInfo[] mid = t.GetMethods();
+            MethodInfo[] methods = t.GetMethods();
             string methodsnames = "";
 
-            foreach (MethodInfo m in mid.Where(m => m.Name.StartsWith("On")))           
+            foreach (MethodInfo m in methods.Where(m => m.Name.StartsWith("On")))           
                  methodsnames += m.Name + Environment.NewLine;           
 
              // Trims the trailing newline added after the last handler, so "OnStart\r\nOnTick\r\n"
