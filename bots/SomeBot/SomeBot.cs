@@ -49,7 +49,7 @@ namespace dorvoLin.Bots
 			{
 				// The trailing separator lets the file names be joined to this path by plain
 				// string concatenation.
-				return Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + @Path.DirectorySeparatorChar;
+				return Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + Path.DirectorySeparatorChar;
 			}
 		}
 
@@ -176,7 +176,7 @@ namespace dorvoLin.Bots
 				double dPointOpenPrice = Math.Round(pendingOrder.OpenPrice - 1000.0 / Math.Pow(10.0, Symbol.Digits), Symbol.Digits);
 				double dPointTakeProfit = Math.Round(pendingOrder.TakeProfit - 1000.0 / Math.Pow(10.0, Symbol.Digits), Symbol.Digits);
 				double dPointStopLoss = Math.Round(pendingOrder.StopLoss + 1000.0 / Math.Pow(10.0, Symbol.Digits), Symbol.Digits);
-				int iRetCode = PendingOrders.Modify(orderId, 0.3, dPointOpenPrice, dPointTakeProfit, dPointStopLoss, false, false);
+				int iRetCode = PendingOrders.Modify(orderId, dVolume, dPointOpenPrice, dPointTakeProfit, dPointStopLoss, false, false);
 				if (iRetCode == 0)
 				{
 					// These fields come from the object read before Modify, so they may show
@@ -240,20 +240,20 @@ namespace dorvoLin.Bots
 		public void GetBars()
 		{
 			string str = "";
-			Bar[] barBars = null;
+			Bar[] bars = null;
 			// Only the last ten M1 bars are requested. When the select fails, the bar list is
 			// skipped but the index-2 lookups below still run.
-			int iRetCode = Bars.Select(Symbol.SymbolName, TimeFrame.M1, 10, out barBars);
+			int iRetCode = Bars.Select(Symbol.SymbolName, TimeFrame.M1, 10, out bars);
 			if (iRetCode == 0)
 			{
-				str = "Bars: " + barBars.Length + Environment.NewLine;
-				for (int i = 0; i < barBars.Length; i++)
+				str = "Bars: " + bars.Length + Environment.NewLine;
+				for (int i = 0; i < bars.Length; i++)
 				{
-					str = str + barBars[i].Time.ToString() + ", " + barBars[i].Open.ToString() + ", " + barBars[i].High.ToString() + ", " + barBars[i].Low.ToString() + ", " + barBars[i].Close.ToString() + ", " + barBars[i].Volume.ToString() + ", " + Environment.NewLine;
+					str = str + bars[i].Time.ToString() + ", " + bars[i].Open.ToString() + ", " + bars[i].High.ToString() + ", " + bars[i].Low.ToString() + ", " + bars[i].Close.ToString() + ", " + bars[i].Volume.ToString() + ", " + Environment.NewLine;
 				}
 			}
 			// Each index-based lookup for bar 2 goes through its own Bars call and does not read
-			// barBars, so it is logged even when Select failed.
+			// bars, so it is logged even when Select failed.
 			str = str + " Open[2]: " + Bars.Open(Symbol.SymbolName, TimeFrame.M1, 2) + Environment.NewLine + " Time[2]: " + Bars.Time(Symbol.SymbolName, TimeFrame.M1, 2) + Environment.NewLine + " Volume[2]: " + Bars.Volume(Symbol.SymbolName, TimeFrame.M1, 2) + Environment.NewLine;
 			using StreamWriter streamWriter = new StreamWriter(mOnTickLog, append: true);
 			streamWriter.WriteLine(str);
@@ -273,10 +273,10 @@ namespace dorvoLin.Bots
 			// The timestamp is reset before any trading call, so the next cycle is measured from
 			// the start of this one, not from its end.
 			TickTime = DateTime.Now;
-			string str1 = "PendingOrders.Count = " + PendingOrders.Count + Environment.NewLine;
-			using (StreamWriter streamWriter1 = new StreamWriter(mOnTickLog, append: true))
+			string str = "PendingOrders.Count = " + PendingOrders.Count + Environment.NewLine;
+			using (StreamWriter streamWriter = new StreamWriter(mOnTickLog, append: true))
 			{
-				streamWriter1.WriteLine(str1);
+				streamWriter.WriteLine(str);
 			}
 			// Pending order cycle, one step per pass: open when none exist, modify on the next
 			// pass, delete on the pass after. mOrdModify records that the modify step has already
@@ -310,10 +310,10 @@ namespace dorvoLin.Bots
 					mOrdModify = true;
 				}
 			}
-			str1 = "Positions.Count = " + Positions.Count + Environment.NewLine;
-			using (StreamWriter streamWriter2 = new StreamWriter(mOnTickLog, append: true))
+			str = "Positions.Count = " + Positions.Count + Environment.NewLine;
+			using (StreamWriter streamWriter = new StreamWriter(mOnTickLog, append: true))
 			{
-				streamWriter2.WriteLine(str1);
+				streamWriter.WriteLine(str);
 			}
 			// Position cycle, same pattern as orders: open, then modify with TP and SL, then close
 			// on the following pass. The return after opening leaves the rest for the next cycle.
@@ -361,36 +361,36 @@ namespace dorvoLin.Bots
 				streamWriter.WriteLine(str);
 			}
 			str = "Symbol: " + Symbol.SymbolName + Environment.NewLine + " Quote.Time = " + Symbol.Quote.Time.ToString("dd.MM.yyyy HH:mm:ss:fff") + Environment.NewLine + " Quote.Bid = " + Symbol.Quote.Bid.ToString() + Environment.NewLine + " Quote.Ask = " + Symbol.Quote.Ask.ToString() + Environment.NewLine + " CalculationType = " + Symbol.CalculationType.ToString() + Environment.NewLine + " Commission = " + Symbol.Commission.ToString() + Environment.NewLine + " ContractSize = " + Symbol.ContractSize.ToString() + Environment.NewLine + " Digits = " + Symbol.Digits.ToString() + Environment.NewLine + " GapLevel = " + Symbol.GapLevel.ToString() + Environment.NewLine + " MarginCurrency = " + Symbol.MarginCurrency.ToString() + Environment.NewLine + " Percentage = " + Symbol.Percentage.ToString() + Environment.NewLine + " ProfitCurrency = " + Symbol.ProfitCurrency.ToString() + Environment.NewLine + " Spread = " + Symbol.Spread.ToString() + Environment.NewLine + " StopLevel = " + Symbol.StopLevel.ToString() + Environment.NewLine + " SwapLong = " + Symbol.SwapLong.ToString() + Environment.NewLine + " SwapShort = " + Symbol.SwapShort.ToString() + Environment.NewLine + " SymbolGroupId = " + Symbol.SymbolGroupId.ToString() + Environment.NewLine + " TradeForbidden = " + Symbol.TradeForbidden.ToString() + Environment.NewLine + " Point = " + Symbol.Point.ToString() + Environment.NewLine;
-			using (StreamWriter streamWriter2 = new StreamWriter(mOnStartLog, append: true))
+			using (StreamWriter streamWriter = new StreamWriter(mOnStartLog, append: true))
 			{
-				streamWriter2.WriteLine(str);
+				streamWriter.WriteLine(str);
 			}
 			str = "Account: " + DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss:fff") + Environment.NewLine + " AcccountId = " + Account.AccountId + Environment.NewLine + " TradePemisssion = " + Account.TradePermission + Environment.NewLine + " Leverage = " + Account.Leverage + Environment.NewLine + " MaxOrdersCount = " + Account.MaxOrdersCount + Environment.NewLine + " SumDeals = " + Account.SumDeals + Environment.NewLine + " IsDemo = " + Account.IsDemo + Environment.NewLine + " Balance = " + Account.Balance + Environment.NewLine + " Equity = " + Account.Equity + Environment.NewLine + " FreeEquity = " + Account.FreeEquity + Environment.NewLine + " Profit = " + Account.Profit + Environment.NewLine + " Margin = " + Account.Margin + Environment.NewLine + " MinLot = " + Account.MinLot + Environment.NewLine;
-			using (StreamWriter streamWriter3 = new StreamWriter(mOnStartLog, append: true))
+			using (StreamWriter streamWriter = new StreamWriter(mOnStartLog, append: true))
 			{
-				streamWriter3.WriteLine(str);
+				streamWriter.WriteLine(str);
 			}
 			str = "BotParams: " + DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss:fff") + Environment.NewLine + " SymbolName = " + BotParams.SymbolName + Environment.NewLine + " Tag = " + BotParams.Tag + Environment.NewLine + " TimerValue = " + BotParams.TimerValue + Environment.NewLine;
-			using (StreamWriter streamWriter4 = new StreamWriter(mOnStartLog, append: true))
+			using (StreamWriter streamWriter = new StreamWriter(mOnStartLog, append: true))
 			{
-				streamWriter4.WriteLine(str);
+				streamWriter.WriteLine(str);
 			}
 			int iResult = 0;
 			// The history must be selected before the Count and the indexer are read below; the
 			// return code is logged but does not stop the listing.
 			iResult = ExecutedOrders.Select(false, 10000);
-			using (StreamWriter streamWriter5 = new StreamWriter(mOnStartLog, append: true))
+			using (StreamWriter streamWriter = new StreamWriter(mOnStartLog, append: true))
 			{
-				streamWriter5.WriteLine(DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss:fff") + " ExecutedOrders.Select Result: " + iResult);
+				streamWriter.WriteLine(DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss:fff") + " ExecutedOrders.Select Result: " + iResult);
 			}
 			str = " ExecutedOrders (Ids):";
 			for (int i = 0; i < ExecutedOrders.Count; i++)
 			{
 				str = str + " " + ExecutedOrders[i].OrderId;
 			}
-			using (StreamWriter streamWriter6 = new StreamWriter(mOnStartLog, append: true))
+			using (StreamWriter streamWriter = new StreamWriter(mOnStartLog, append: true))
 			{
-				streamWriter6.WriteLine(DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss:fff") + str + Environment.NewLine);
+				streamWriter.WriteLine(DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss:fff") + str + Environment.NewLine);
 			}
 			if (ExecutedOrders.Count > 0)
 			{
@@ -405,23 +405,23 @@ namespace dorvoLin.Bots
 				{
 					str += " executedOrder not found " + Environment.NewLine;
 				}
-				using StreamWriter streamWriter10 = new StreamWriter(mOnStartLog, append: true);
-				streamWriter10.WriteLine(str);
+				using StreamWriter streamWriter = new StreamWriter(mOnStartLog, append: true);
+				streamWriter.WriteLine(str);
 			}
 			// Deals are selected and logged in the same way as executed orders.
 			iResult = Deals.Select(false, 10000);
-			using (StreamWriter streamWriter7 = new StreamWriter(mOnStartLog, append: true))
+			using (StreamWriter streamWriter = new StreamWriter(mOnStartLog, append: true))
 			{
-				streamWriter7.WriteLine(DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss:fff") + " Deals.Select Result: " + iResult);
+				streamWriter.WriteLine(DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss:fff") + " Deals.Select Result: " + iResult);
 			}
 			str = " Deals (Ids):";
 			for (int i = 0; i < Deals.Count; i++)
 			{
 				str = str + " " + Deals[i].DealId;
 			}
-			using (StreamWriter streamWriter8 = new StreamWriter(mOnStartLog, append: true))
+			using (StreamWriter streamWriter = new StreamWriter(mOnStartLog, append: true))
 			{
-				streamWriter8.WriteLine(DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss:fff") + str + Environment.NewLine);
+				streamWriter.WriteLine(DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss:fff") + str + Environment.NewLine);
 			}
 			if (Deals.Count > 0)
 			{
@@ -434,25 +434,23 @@ namespace dorvoLin.Bots
 				{
 					str += " Deal not found " + Environment.NewLine;
 				}
-				using StreamWriter streamWriter9 = new StreamWriter(mOnStartLog, append: true);
-				streamWriter9.WriteLine(str);
+				using StreamWriter streamWriter = new StreamWriter(mOnStartLog, append: true);
+				streamWriter.WriteLine(str);
 			}
 			string symbolName = "EURUSD";
 			double lot = 0.1;
-			// The symbol is fixed to EURUSD here, not taken from the bot's Symbol. The variable
-			// named volume holds the current Bid price and is passed as the price argument to
-			// Check.
+			// The symbol is fixed to EURUSD here, not taken from the bot's Symbol.
 			// Without that symbol on the server the price is 0, and Check's failure goes unlogged.
-			double volume = Symbols.Find(symbolName)?.Quote.Bid ?? 0;
-			int result = Positions.Check(symbolName, PositionType.Buy, lot, volume, out var margin, out var profit);
+			double price = Symbols.Find(symbolName)?.Quote.Bid ?? 0;
+			int result = Positions.Check(symbolName, PositionType.Buy, lot, price, out var margin, out var profit);
 			// Only a successful check is logged; a non-zero result is dropped without any output.
 			if (result == 0)
 			{
-				str = " Positions.Check(" + symbolName + ", PositionType.Buy, " + lot + ", " + volume + ", out margin, out profit):";
+				str = " Positions.Check(" + symbolName + ", PositionType.Buy, " + lot + ", " + price + ", out margin, out profit):";
 				str = str + " result: " + result + ", margin: " + margin + ", profit: " + profit;
-				using (StreamWriter streamWriter11 = new StreamWriter(mOnStartLog, append: true))
+				using (StreamWriter streamWriter = new StreamWriter(mOnStartLog, append: true))
 				{
-					streamWriter11.WriteLine(DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss:fff") + str + Environment.NewLine);
+					streamWriter.WriteLine(DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss:fff") + str + Environment.NewLine);
 				}
 			}
 		}
