@@ -56,10 +56,9 @@ namespace dorvoLin.Bots
     }
     
     /// <summary>
-    /// Despite the name, this counts buy stop orders on the current symbol, which is what the buy
-    /// grid places.
+    /// Counts buy stop orders on the current symbol, which is what the buy grid places.
     /// </summary>
-    private int GetBuyLimit()
+    private int GetBuyStop()
     {
       int k = 0;
       for (int i = PendingOrders.Count - 1; i >= 0; i--)
@@ -94,7 +93,7 @@ namespace dorvoLin.Bots
     /// <summary>
     /// Counts stop orders on the current symbol, which is what the sell grid places.
     /// </summary>
-    private int GetSellLimit()
+    private int GetSellStop()
     {
       int k = 0;
       for (int i = PendingOrders.Count - 1; i >= 0; i--)
@@ -114,11 +113,11 @@ namespace dorvoLin.Bots
     /// Opens the file in append mode and disposes it on every call, so each line is written before
     /// the next call. A file that does not exist yet is created.
     /// </summary>
-    private void Print(string f, string l)
+    private void Print(string file, string line)
     {
-      using (StreamWriter sw = new StreamWriter(f, true))
+      using (StreamWriter sw = new StreamWriter(file, true))
       {
-        sw.WriteLine(l);
+        sw.WriteLine(line);
       }
     }
 
@@ -141,7 +140,7 @@ namespace dorvoLin.Bots
       return positionCount;
     }
 
-    private int GetLimitOrdersCount()
+    private int GetStopOrdersCount()
     {
       int k = 0;
       for (int i = PendingOrders.Count - 1; i >= 0; i--)
@@ -280,15 +279,15 @@ namespace dorvoLin.Bots
     /// Deletes every pending order on all symbols. The "Positions not found" text also appears here
     /// when there are no orders to delete.
     /// </summary>
-    private void DeleteLimitOrders()
+    private void DeletePendingOrders()
     {
       string log = "";
       int result;
       
-      log = "Orders Count = " + GetLimitOrdersCount().ToString() + Environment.NewLine;
+      log = "Orders Count = " + GetStopOrdersCount().ToString() + Environment.NewLine;
       Print(mCommonLog, log);
       
-      if (GetLimitOrdersCount() > 0)
+      if (GetStopOrdersCount() > 0)
       {
         for (int i = PendingOrders.Count - 1; i >= 0; i--)
         {
@@ -321,15 +320,15 @@ namespace dorvoLin.Bots
     /// <summary>
     /// Deletes only buy stop orders on the current symbol, which make up the buy grid.
     /// </summary>
-    private void DelBuyLimitOrders()
+    private void DelBuyStopOrders()
     {
       string log = "";
       int result;
       
-      log = "Orders Count = " + GetLimitOrdersCount().ToString() + Environment.NewLine;
+      log = "Orders Count = " + GetStopOrdersCount().ToString() + Environment.NewLine;
       Print(mCommonLog, log);
       
-      if (GetLimitOrdersCount() > 0)
+      if (GetStopOrdersCount() > 0)
       {
         for (int i = PendingOrders.Count - 1; i >= 0; i--)
         {
@@ -364,15 +363,15 @@ namespace dorvoLin.Bots
     /// <summary>
     /// Deletes only stop orders on the current symbol, which make up the sell grid.
     /// </summary>
-    private void DelSellLimitOrders()
+    private void DelSellStopOrders()
     {
       string log = "";
       int result;
       
-      log = "Orders Count = " + GetLimitOrdersCount().ToString() + Environment.NewLine;
+      log = "Orders Count = " + GetStopOrdersCount().ToString() + Environment.NewLine;
       Print(mCommonLog, log);
       
-      if (GetLimitOrdersCount() > 0)
+      if (GetStopOrdersCount() > 0)
       {
         for (int i = PendingOrders.Count - 1; i >= 0; i--)
         {
@@ -409,7 +408,7 @@ namespace dorvoLin.Bots
     /// first level. ord 100 builds the buy side from the ask and ord 101 the sell side from the
     /// bid; any other value places nothing. The return value is always 0.
     /// </summary>
-    private int SetSetka(int ord, int _orders, int _step)
+    private int SetGrid(int ord, int _orders, int _step)
     {
       double bid = Symbol.Quote.Bid;
       double ask = Symbol.Quote.Ask;
@@ -417,7 +416,7 @@ namespace dorvoLin.Bots
       int pendingOrderId;
       // One unit of the last quoted digit, not a volume. With 5 digits this is 0.00001, so a step
       // of 100 spaces levels 0.001 apart.
-      double minLotSize = 1/Math.Pow(10, Symbol.Digits);
+      double point = 1/Math.Pow(10, Symbol.Digits);
       string log = "";
 
       // Each level is offset from the previous one, not from the starting quote. With ask 1.10000,
@@ -426,7 +425,7 @@ namespace dorvoLin.Bots
       {
         if (ord == 100)
         {
-          ask = ask + _step * minLotSize;
+          ask = ask + _step * point;
           // Buy stops are placed above the ask and sell stops below the bid, so the grid adds to
           // each side as price moves against the opposite one.
           result = PendingOrders.Open(Symbol.SymbolName, OrderType.BuyStop, Lot, ask, 0, 0, "TestSetkaBuyLimit", out pendingOrderId, false, false);
@@ -444,7 +443,7 @@ namespace dorvoLin.Bots
 
         if (ord == 101)
         {
-          bid = bid - _step * minLotSize;
+          bid = bid - _step * point;
           result = PendingOrders.Open(Symbol.SymbolName, OrderType.SellStop, Lot, bid, 0, 0, "TestSetkaSellLimit", out pendingOrderId, false, false);
           if (result == 0)
           {
@@ -474,7 +473,7 @@ namespace dorvoLin.Bots
       double buyTotalVolume = 0, sellTotalVolume = 0;
       double averageBuyPrice = 0, averageSellPrice = 0;
       double tp1, tp2;
-      double minLotSize = 1/Math.Pow(10, Symbol.Digits);
+      double point = 1/Math.Pow(10, Symbol.Digits);
 
       for (int i = Positions.Count - 1; i >= 0; i--)
       {
@@ -543,20 +542,20 @@ namespace dorvoLin.Bots
       if (TP != 0)
       {
         if(buyPosCount > 0)
-          if(Symbol.Quote.Bid >= Math.Round(averageBuyPrice + tp1 * minLotSize, Symbol.Digits))
+          if(Symbol.Quote.Bid >= Math.Round(averageBuyPrice + tp1 * point, Symbol.Digits))
           {
             // Positions are closed before that side's pending orders are removed. A side is
             // considered empty only when it has neither an open position nor a pending order of
             // its type, so OnTick rebuilds it only after both are gone.
             CloseBuy();
-            DelBuyLimitOrders();
+            DelBuyStopOrders();
           }
 
         if(sellPosCount > 0)
-          if(Symbol.Quote.Ask <= Math.Round(averageSellPrice - tp2 * minLotSize, Symbol.Digits))
+          if(Symbol.Quote.Ask <= Math.Round(averageSellPrice - tp2 * point, Symbol.Digits))
           {
             CloseSell();
-            DelSellLimitOrders();
+            DelSellStopOrders();
         }
       }
     }
@@ -574,7 +573,7 @@ namespace dorvoLin.Bots
 
         // Both counts must be zero. Otherwise leftover grid orders, or a position still open,
         // would cause a second grid to be stacked on the same side.
-        if (GetOpenBuy() == 0 && GetBuyLimit() == 0)
+        if (GetOpenBuy() == 0 && GetBuyStop() == 0)
         {
           result = Positions.Open(Symbol.SymbolName, PositionType.Buy, Lot, 0, 0, 0, 0, "TestSetkaBuyLimit", out positionId, false, false);
           if (result == 0)
@@ -589,12 +588,12 @@ namespace dorvoLin.Bots
           }
           // The grid is placed even when the market order failed, so a failed open can leave a
           // grid with no position on that side.
-          SetSetka(100, orders, step);
+          SetGrid(100, orders, step);
         }
 
-        // The sell side uses stop orders, matching GetSellLimit, so this check and the grid type
+        // The sell side uses stop orders, matching GetSellStop, so this check and the grid type
         // must change together.
-        if (GetOpenSell() == 0 && GetSellLimit() == 0)
+        if (GetOpenSell() == 0 && GetSellStop() == 0)
         {
           result = Positions.Open(Symbol.SymbolName, PositionType.Sell, Lot, 0, 0, 0, 0, "TestSetkaSellLimit", out positionId, false, false);
           if (result == 0)
@@ -607,7 +606,7 @@ namespace dorvoLin.Bots
             marketLog = DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss:fff") + " Opened Sell Failed, ServerErrorCode = " + result.ToString() + Environment.NewLine;
             Print(mCommonLog, marketLog);
           }
-          SetSetka(101, orders, step);
+          SetGrid(101, orders, step);
         }
 
         CheckProfit();
@@ -627,7 +626,7 @@ namespace dorvoLin.Bots
     public void OnStop()
     {
       CloseAllPos();
-      DeleteLimitOrders();
+      DeletePendingOrders();
     }
   }
 }
