@@ -100,7 +100,7 @@ namespace WPFCOMService
 
         public void AddAssembly(string fileName)
         {
-            UserControl.AddAssemly(fileName); 
+            UserControl.AddAssembly(fileName); 
         }
 
         public void Redo()

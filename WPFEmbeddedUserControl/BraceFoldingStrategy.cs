@@ -25,7 +25,7 @@ namespace WPFEmbeddedUserControl
 			Stack<int> stack = new Stack<int>();
 			// Offset where the current line begins. A pair is folded only if its opening brace
 			// lies before this offset, so braces on a single line produce no fold.
-			int num = 0;
+			int lastNewLineOffset = 0;
 			char openingBrace = this.OpeningBrace;
 			char closingBrace = this.ClosingBrace;
 			for (int i = 0; i < document.TextLength; i++)
@@ -39,15 +39,15 @@ namespace WPFEmbeddedUserControl
 				{
 					// A closing brace with nothing open is ignored; opening braces still on the
 					// stack at the end produce no fold.
-					int num2 = stack.Pop();
-					if (num2 < num)
+					int startOffset = stack.Pop();
+					if (startOffset < lastNewLineOffset)
 					{
-						list.Add(new NewFolding(num2, i + 1));
+						list.Add(new NewFolding(startOffset, i + 1));
 					}
 				}
 				else if (c == '\n' || c == '\r')
 				{
-					num = i + 1;
+					lastNewLineOffset = i + 1;
 				}
 			}
 			// Inner pairs are popped first, so sorting by start offset puts the folds in document

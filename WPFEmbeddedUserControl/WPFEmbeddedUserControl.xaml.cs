@@ -168,7 +168,7 @@ namespace WPFEmbeddedUserControl
 		{
 			avaloneditor.Redo();
 		}
-		public void AddAssemly(string fileName)
+		public void AddAssembly(string fileName)
 		{
 			avaloneditor.Completion.AddAssembly(fileName);
 		}
